@@ -1,0 +1,103 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Drawing.Printing;
+using System.Windows;
+
+namespace 印刷まとめて君
+{
+    /// <summary>
+    /// PDF の一覧を編集し、まとめて印刷するメインウィンドウ
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        // 印刷タスクの一覧 (DataGrid に表示)
+        private readonly ObservableCollection<PrintTask> _tasks = new ObservableCollection<PrintTask>();
+
+        public MainWindow()
+        {
+            InitializeComponent();
+
+            // インストール済みプリンタを列挙し、既定のプリンタを選択する
+            foreach (string printerName in PrinterSettings.InstalledPrinters)
+            {
+                PrinterComboBox.Items.Add(printerName);
+            }
+            PrinterComboBox.SelectedItem = new PrinterSettings().PrinterName;
+
+            DuplexListBox.ItemsSource = Enum.GetValues(typeof(Duplex));
+            TaskDataGrid.ItemsSource = _tasks;
+        }
+
+        /// <summary>
+        /// 選択中のプリンタ名
+        /// </summary>
+        private string SelectedPrinterName => PrinterComboBox.SelectedItem as string ?? string.Empty;
+
+        /// <summary>
+        /// 一括編集のコールバックを付けたタスクを作る
+        /// </summary>
+        private PrintTask CreateTask(string filePath, int order)
+        {
+            return new PrintTask
+            {
+                FilePath = filePath,
+                Order = order,
+                OnCopiesChangedAction = (source, copies) => ApplyToOtherSelectedTasks(source, task => task.Copies = copies),
+                OnDuplexChangedAction = (source, duplex) => ApplyToOtherSelectedTasks(source, task => task.Duplex = duplex)
+            };
+        }
+
+        /// <summary>
+        /// チェックされたタスクの変更を、他のチェックされたタスクにも反映する
+        /// (チェックのないタスクの変更はそのタスクだけに留める)
+        /// </summary>
+        private void ApplyToOtherSelectedTasks(PrintTask source, Action<PrintTask> apply)
+        {
+            if (!source.IsSelected) return;
+
+            PrintTask.IsUpdatingBatch = true;
+            try
+            {
+                foreach (var task in _tasks)
+                {
+                    if (task != source && task.IsSelected) apply(task);
+                }
+            }
+            finally
+            {
+                PrintTask.IsUpdatingBatch = false;
+            }
+        }
+
+        private void AddPdfButton_Click(object sender, RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog
+            {
+                Filter = "PDFファイル (*.pdf)|*.pdf",
+                Multiselect = true
+            };
+            if (dialog.ShowDialog(this) != true) return;
+
+            foreach (string filePath in dialog.FileNames)
+            {
+                _tasks.Add(CreateTask(filePath, _tasks.Count + 1));
+            }
+        }
+
+        private void PageSetupButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (TaskDataGrid.SelectedItem is not PrintTask task) return;
+
+            // 既存の設定はコピーを編集し、キャンセル時に元の設定を残す
+            using var dialog = new System.Windows.Forms.PageSetupDialog
+            {
+                PageSettings = (PageSettings?)task.CustomPageSettings?.Clone()
+                    ?? new PageSettings(new PrinterSettings { PrinterName = SelectedPrinterName })
+            };
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                task.CustomPageSettings = dialog.PageSettings;
+            }
+        }
+    }
+}
