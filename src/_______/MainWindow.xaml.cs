@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Windows;
 
 namespace 印刷まとめて君
@@ -98,6 +99,94 @@ namespace 印刷まとめて君
             {
                 task.CustomPageSettings = dialog.PageSettings;
             }
+        }
+
+        private void SavePresetButton_Click(object sender, RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.SaveFileDialog { Filter = "プリセット (*.json)|*.json" };
+            if (dialog.ShowDialog(this) != true) return;
+
+            // 並び順どおりに保存する
+            var preset = new PresetData { SelectedPrinter = SelectedPrinterName };
+            foreach (var task in _tasks.OrderBy(t => t.Order))
+            {
+                var settings = task.CustomPageSettings;
+                preset.Items.Add(new PresetItem
+                {
+                    IsSelected = task.IsSelected,
+                    FilePath = task.FilePath,
+                    Copies = task.Copies,
+                    Duplex = task.Duplex,
+                    HasCustomSettings = settings != null,
+                    PaperName = settings?.PaperSize.PaperName!,
+                    SourceName = settings?.PaperSource.SourceName!,
+                    Landscape = settings?.Landscape ?? false
+                });
+            }
+            PresetManager.SaveToFile(preset, dialog.FileName);
+        }
+
+        private void LoadPresetButton_Click(object sender, RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "プリセット (*.json)|*.json" };
+            if (dialog.ShowDialog(this) != true) return;
+
+            PresetData? preset;
+            try
+            {
+                preset = PresetManager.LoadFromFile(dialog.FileName);
+            }
+            catch (System.Text.Json.JsonException)
+            {
+                preset = null;
+            }
+            if (preset == null)
+            {
+                // 読み込めない時は一覧をそのまま残す
+                MessageBox.Show(this, "プリセットを読み込めませんでした。", Title, MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
+            if (preset.SelectedPrinter != null && PrinterComboBox.Items.Contains(preset.SelectedPrinter))
+            {
+                PrinterComboBox.SelectedItem = preset.SelectedPrinter;
+            }
+
+            // 読み込んだ値が他のタスクへ一括反映されないようにする
+            _tasks.Clear();
+            PrintTask.IsUpdatingBatch = true;
+            try
+            {
+                for (int i = 0; i < preset.Items.Count; i++)
+                {
+                    var item = preset.Items[i];
+                    var task = CreateTask(item.FilePath, i + 1);
+                    task.IsSelected = item.IsSelected;
+                    task.Copies = item.Copies;
+                    task.Duplex = item.Duplex;
+                    if (item.HasCustomSettings) task.CustomPageSettings = CreatePageSettings(item);
+                    _tasks.Add(task);
+                }
+            }
+            finally
+            {
+                PrintTask.IsUpdatingBatch = false;
+            }
+        }
+
+        /// <summary>
+        /// 保存された用紙・トレイ名を選択中のプリンタの項目から探す (ない時はプリンタの既定)
+        /// </summary>
+        private PageSettings CreatePageSettings(PresetItem item)
+        {
+            var printerSettings = new PrinterSettings { PrinterName = SelectedPrinterName };
+            var settings = new PageSettings(printerSettings);
+            settings.PaperSize = printerSettings.PaperSizes.Cast<PaperSize>()
+                .FirstOrDefault(size => size.PaperName == item.PaperName) ?? settings.PaperSize;
+            settings.PaperSource = printerSettings.PaperSources.Cast<PaperSource>()
+                .FirstOrDefault(source => source.SourceName == item.SourceName) ?? settings.PaperSource;
+            settings.Landscape = item.Landscape;
+            return settings;
         }
     }
 }

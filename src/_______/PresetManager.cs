@@ -1,7 +1,7 @@
 using System.IO;
 using System.Text.Json; // System.Text.Json (.NET Core 3.0 or later)
 
-namespace YourProjectName
+namespace 印刷まとめて君
 {
     /// <summary>
     /// プリセットのJSON保存・読み込みを担当する静的クラス
@@ -11,9 +11,9 @@ namespace YourProjectName
         /// <summary>
         /// プリセットをJSONファイルに保存
         /// </summary>
-        /// <param name="preset">保存するPrintPreset</param>
+        /// <param name="preset">保存するPresetData</param>
         /// <param name="filePath">保存先JSONパス</param>
-        public static void SaveToFile(PrintPreset preset, string filePath)
+        public static void SaveToFile(PresetData preset, string filePath)
         {
             // JSON のオプション (Indent=trueで書きやすい形式に)
             var jsonOptions = new JsonSerializerOptions
@@ -21,7 +21,7 @@ namespace YourProjectName
                 WriteIndented = true
             };
 
-            // PrintPreset をシリアライズ
+            // PresetData をシリアライズ
             string jsonString = JsonSerializer.Serialize(preset, jsonOptions);
             // ファイルに書き出し
             File.WriteAllText(filePath, jsonString);
@@ -31,8 +31,8 @@ namespace YourProjectName
         /// JSONファイルからプリセットを読み込む
         /// </summary>
         /// <param name="filePath">プリセットのJSONファイルパス</param>
-        /// <returns>PrintPreset インスタンス (ファイルがない時は null)</returns>
-        public static PrintPreset LoadFromFile(string filePath)
+        /// <returns>PresetData インスタンス (ファイルがない時は null)</returns>
+        public static PresetData? LoadFromFile(string filePath)
         {
             // A missing file yields null rather than an exception, so callers must check the
             // result before using it; an unreadable or malformed file still throws.
@@ -46,10 +46,10 @@ namespace YourProjectName
             string jsonString = File.ReadAllText(filePath);
 
             // JSON からデシリアライズ
-            PrintPreset preset = JsonSerializer.Deserialize<PrintPreset>(jsonString);
+            PresetData? preset = JsonSerializer.Deserialize<PresetData>(jsonString);
 
             // Deserialize can also return null when the file holds the JSON literal null, and a
-            // JSON object without a Tasks key keeps the empty list from the initializer.
+            // JSON object without an Items key keeps the empty list from the initializer.
             return preset;
         }
     }
