@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing.Printing;
+using System.IO;
 using System.Linq;
 using System.Windows;
 
@@ -187,6 +188,63 @@ namespace 印刷まとめて君
                 .FirstOrDefault(source => source.SourceName == item.SourceName) ?? settings.PaperSource;
             settings.Landscape = item.Landscape;
             return settings;
+        }
+
+        private void PrintButton_Click(object sender, RoutedEventArgs e)
+        {
+            // チェックされたタスクを並び順に 1 ジョブずつ印刷し、失敗したらそこで止める
+            try
+            {
+                foreach (var task in _tasks.Where(t => t.IsSelected).OrderBy(t => t.Order))
+                {
+                    PrintPdf(task);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        /// <summary>
+        /// PDF の各ページを画像にして、タスクの設定で印刷する
+        /// </summary>
+        private void PrintPdf(PrintTask task)
+        {
+            byte[] pdf = File.ReadAllBytes(task.FilePath);
+            int pageCount = PDFtoImage.Conversion.GetPageCount(pdf);
+            int pageIndex = 0;
+
+            using var document = new PrintDocument { DocumentName = task.FileName };
+            document.PrinterSettings.PrinterName = SelectedPrinterName;
+            document.PrinterSettings.Copies = (short)task.Copies;
+            // Default の時はプリンタ側の設定のままにする
+            if (task.Duplex != Duplex.Default) document.PrinterSettings.Duplex = task.Duplex;
+            if (task.CustomPageSettings != null)
+            {
+                document.DefaultPageSettings.PaperSize = task.CustomPageSettings.PaperSize;
+                document.DefaultPageSettings.PaperSource = task.CustomPageSettings.PaperSource;
+                document.DefaultPageSettings.Landscape = task.CustomPageSettings.Landscape;
+            }
+
+            document.PrintPage += (s, args) =>
+            {
+                using var stream = new MemoryStream();
+                PDFtoImage.Conversion.SavePng(stream, pdf, pageIndex);
+                stream.Position = 0;
+                using var image = System.Drawing.Image.FromStream(stream);
+
+                // 縦横比を保ったまま余白内に収める
+                var bounds = args.MarginBounds;
+                float scale = Math.Min((float)bounds.Width / image.Width, (float)bounds.Height / image.Height);
+                float width = image.Width * scale;
+                float height = image.Height * scale;
+                args.Graphics!.DrawImage(image, bounds.X + (bounds.Width - width) / 2, bounds.Y + (bounds.Height - height) / 2, width, height);
+
+                pageIndex++;
+                args.HasMorePages = pageIndex < pageCount;
+            };
+            document.Print();
         }
     }
 }
