@@ -17,8 +17,8 @@ namespace 印刷まとめて君
         private int _order;
         private string _filePath = string.Empty;
         private int _copies = 1;
-        private global::System.Drawing.Printing.Duplex _duplex = global::System.Drawing.Printing.Duplex.Default;
-        private global::System.Drawing.Printing.PageSettings? _customPageSettings;
+        private Duplex _duplex = Duplex.Default;
+        private PageSettings? _customPageSettings;
 
         /// <summary>
         /// Static, so one flag mutes the copy and duplex callbacks of every task at once.
@@ -26,7 +26,7 @@ namespace 印刷まとめて君
         /// </summary>
         public static bool IsUpdatingBatch { get; set; } = false;
         public Action<PrintTask, int>? OnCopiesChangedAction { get; set; }
-        public Action<PrintTask, global::System.Drawing.Printing.Duplex>? OnDuplexChangedAction { get; set; }
+        public Action<PrintTask, Duplex>? OnDuplexChangedAction { get; set; }
 
         public bool IsSelected
         {
@@ -69,7 +69,7 @@ namespace 印刷まとめて君
         /// <summary>
         /// このタスクの両面印刷設定
         /// </summary>
-        public global::System.Drawing.Printing.Duplex Duplex
+        public Duplex Duplex
         {
             get { return _duplex; }
             set 
@@ -88,7 +88,7 @@ namespace 印刷まとめて君
         /// 独自のページ設定（用紙、トレイなど）
         /// </summary>
         [JsonIgnore]
-        public global::System.Drawing.Printing.PageSettings? CustomPageSettings
+        public PageSettings? CustomPageSettings
         {
             get { return _customPageSettings; }
             set 
@@ -110,14 +110,14 @@ namespace 印刷まとめて君
             {
                 // Duplex.Default and any unlisted value show as "標準".
                 var basic = Duplex switch {
-                    global::System.Drawing.Printing.Duplex.Vertical => "両面(長辺)",
-                    global::System.Drawing.Printing.Duplex.Horizontal => "両面(短辺)",
-                    global::System.Drawing.Printing.Duplex.Simplex => "片面",
+                    Duplex.Vertical => "両面(長辺)",
+                    Duplex.Horizontal => "両面(短辺)",
+                    Duplex.Simplex => "片面",
                     _ => "標準"
                 };
                 // Without page settings, including after JSON, where they are ignored, only the
                 // duplex mode shows.
-                if (CustomPageSettings == null) return $"{basic}";
+                if (CustomPageSettings == null) return basic;
                 
                 // A null paper size or source shows "自動". For example, Vertical and landscape with
                 // neither set gives "自動 / 自動 (横) / 両面(長辺)".
